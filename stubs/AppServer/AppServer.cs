@@ -106,7 +106,7 @@ namespace AppServer
 
         public object AS_GetParams(string ProviderName, ref object OwnerData)
         {
-            return Xml(Run("SELECT name, type FROM pragma_table_info(@p1)", new[] { ProviderName }, ProviderName));
+            return Xml(Run("SELECT name || '' AS name, type || '' AS type FROM pragma_table_info(@p1)", new[] { ProviderName }, ProviderName));
         }
 
         public object AS_RowRequest(string ProviderName, object Row, int RequestType, ref object OwnerData)
