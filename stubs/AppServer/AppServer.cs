@@ -69,13 +69,14 @@ namespace AppServer
             rows.ReadXml(new StringReader((string)Delta));
             string errors = null;
             ErrorCount = 0;
+            var columns = rows.Tables[0].Columns.Cast<DataColumn>().Select(c => "\"" + c.ColumnName + "\"");
+            var values = Enumerable.Range(1, rows.Tables[0].Columns.Count).Select(i => "@p" + i);
+            string insert = "INSERT INTO \"" + ProviderName + "\" (" + string.Join(", ", columns) + ") VALUES (" + string.Join(", ", values) + ")";
             foreach (DataRow row in rows.Tables[0].Rows)
             {
-                var columns = row.Table.Columns.Cast<DataColumn>().Select(c => "\"" + c.ColumnName + "\"");
-                var values = Enumerable.Range(1, row.ItemArray.Length).Select(i => "@p" + i);
                 try
                 {
-                    Run("INSERT INTO \"" + ProviderName + "\" (" + string.Join(", ", columns) + ") VALUES (" + string.Join(", ", values) + ")", row.ItemArray, ProviderName);
+                    Run(insert, row.ItemArray, ProviderName);
                 }
                 catch (SqliteException e)
                 {
