@@ -43,9 +43,9 @@ namespace ProgramGateway
         /// <summary>
         /// Rebuilds the channel from the stored Set_Appserver arguments and logs in again with the
         /// stored login data. Only a login result of 1 is treated as failure, and it is raised with
-        /// the service's error text. It is called from the connection and timeout handlers before a
-        /// single retry of the original call. An exception thrown by that retry comes from inside a
-        /// catch block, so the sibling catch clauses of the same try do not wrap it.
+        /// the service's error text. It is called from the connection and timeout handlers, mostly
+        /// before a single retry of the original call. An exception thrown by that retry comes from
+        /// inside a catch block, so the sibling catch clauses of the same try do not wrap it.
         /// </summary>
         private void InicializaServer()
         {
@@ -90,12 +90,11 @@ namespace ProgramGateway
                 if (aux == null) { return System.DBNull.Value; }
                 return aux;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
                 InicializaServer();
-                object aux = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (aux == null) { return System.DBNull.Value; }
-                return aux;
+                // The delta may already have been applied, so it is not sent again.
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
             }
             catch (Exception b)
             {
@@ -513,9 +512,8 @@ namespace ProgramGateway
         #endregion
 
         /// <summary>
-        /// pDataIN must be an object[]. On a connection error or timeout the call is retried once
-        /// after logging in again, so the SQL may run twice if the first attempt reached the
-        /// server.
+        /// pDataIN must be an object[]. On a connection error the call is retried once after
+        /// logging in again; on a timeout the SQL may already have run, so it is not sent again.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -541,14 +539,10 @@ namespace ProgramGateway
                 pDataOUT = Dataout;
                 return res;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
                 InicializaServer();
-                object[] aux = (object[])pDataIN;
-                object[] Dataout;
-                int res = com.EjecutarSQL(aux, out Dataout, out pStError);
-                pDataOUT = Dataout;
-                return res;
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
             }
             catch (Exception x)
             {

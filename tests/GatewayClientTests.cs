@@ -3,7 +3,11 @@ using System.Diagnostics;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.InteropServices;
+using System.ServiceModel;
+using System.Threading;
+using System.Threading.Tasks;
 using ProgramGateway;
 using Xunit;
 
@@ -156,12 +160,11 @@ namespace ProgramGateway.Tests
         }
 
         [Fact]
-        public void EjecutarSQLReconnectsAndSignsInAgainAfterTheServerRestarts()
+        public void GetRecordsReconnectsAndSignsInAgainAfterTheServerRestarts()
         {
             Assert.Equal(0, client.ProgramLogin(new object[] { "ana", "clave" }, out salida, out error));
             server.Restart();
-            Assert.Equal(0, client.EjecutarSQL(new object[] { "SELECT 5 AS cinco" }, out salida, out error));
-            Assert.Contains("<cinco>5</cinco>", (string)((object[])salida)[0]);
+            Assert.Contains("<cinco>5</cinco>", Records("x", "SELECT 5 AS cinco", DBNull.Value));
         }
 
         [Fact]
@@ -202,6 +205,38 @@ namespace ProgramGateway.Tests
             client.EjecutarSQL(new object[] { "CREATE TABLE unicos (id INTEGER PRIMARY KEY)" }, out salida, out error);
             Assert.Contains("UNIQUE", (string)client.AS_ApplyUpdates("unicos", Rows("unicos", "<id>1</id>", "<id>1</id>"), -1, out errores, ref owner));
             Assert.Equal(1, errores);
+        }
+
+        /// <summary>
+        /// Another client's query keeps the server's database busy for some seconds, so the call
+        /// reaches the server and waits there while its reply times out.
+        /// </summary>
+        async Task WhileTheServerIsBusy(Action call)
+        {
+            var channel = (IContextChannel)typeof(GatewayClient).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(client);
+            channel.OperationTimeout = TimeSpan.FromSeconds(1);
+            using (var otro = new GatewayClient())
+            {
+                object s;
+                string e;
+                otro.Set_Appserver("localhost", server.Port);
+                otro.ProgramLogin(new object[] { "ana", "clave" }, out s, out e);
+                var lento = Task.Run(() => otro.EjecutarSQL(new object[] { "WITH RECURSIVE c(n) AS (SELECT 1 UNION ALL SELECT n + 1 FROM c WHERE n < 20000000) SELECT count(*) FROM c" }, out s, out e));
+                Thread.Sleep(300);
+                Assert.Throws<COMException>(call);
+                await lento;
+            }
+        }
+
+        [Fact]
+        public async Task WritesWhoseReplyTimesOutAreNotSentAgain()
+        {
+            client.ProgramLogin(new object[] { "ana", "clave" }, out salida, out error);
+            client.EjecutarSQL(new object[] { "CREATE TABLE lentos (id INTEGER)" }, out salida, out error);
+            await WhileTheServerIsBusy(() => client.AS_ApplyUpdates("lentos", Rows("lentos", "<id>1</id>"), -1, out errores, ref owner));
+            await WhileTheServerIsBusy(() => client.EjecutarSQL(new object[] { "INSERT INTO lentos VALUES (2)" }, out salida, out error));
+            Records("lentos", "", DBNull.Value);
+            Assert.Equal(2, filas);
         }
 
         [Fact]
