@@ -298,7 +298,7 @@ namespace ProgramGateway
 
         /// <summary>
         /// Returns the service result; InicializaServer treats 1 as a failed login. On a connection
-        /// error or timeout it does not throw: it returns 0 with p_data_out set to 0 and the
+        /// error or timeout it does not throw: it returns 1 with p_data_out set to 0 and the
         /// exception text in p_txtError.
         /// </summary>
         public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)
@@ -323,7 +323,7 @@ namespace ProgramGateway
             {
                 p_data_out = 0;
                 p_txtError = es.Message;
-                return 0;
+                return 1;
 
             }
             catch (TimeoutException ex)
@@ -331,7 +331,7 @@ namespace ProgramGateway
 
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (Exception x)
             {
