@@ -111,22 +111,22 @@ namespace ProgramGateway
             // A null CommandText is sent as an empty string.
             if (CommandText == null) { CommandText = ""; }
             if (Params is System.DBNull) { Params = ""; }
-            object[] Parindex;
+            object[] ArrParams;
             if (Params is object[] && !(Params is System.DBNull))
             {
-                Parindex = (object[])Params;
+                ArrParams = (object[])Params;
             }
             else
             {
-                Parindex = new object[1];
-                Parindex[0] = Params;
+                ArrParams = new object[1];
+                ArrParams[0] = Params;
             }
             
             try
             {
-                object aux = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref Parindex, ref OwnerData);
+                object aux = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref ArrParams, ref OwnerData);
                 // Params is always reset to "" on success, so the caller does not get back what
-                // the service put in Parindex.
+                // the service put in ArrParams.
                 Params = "";
                 return aux;
             }
@@ -137,14 +137,14 @@ namespace ProgramGateway
             catch (CommunicationException)
             {
                 InicializaServer();
-                object aux = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref Parindex, ref OwnerData);
+                object aux = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref ArrParams, ref OwnerData);
                 Params = "";
                 return aux;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                object aux = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref Parindex, ref OwnerData);
+                object aux = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref ArrParams, ref OwnerData);
                 Params = "";
                 return aux;
             }
