@@ -79,9 +79,9 @@ namespace ProgramGateway
                 if (aux == null) { return System.DBNull.Value; }
                 return aux;
             }
-            catch (FaultException x) //Imprime mensaje FaultException
+            catch (FaultException en) //Imprime mensaje FaultException
             {
-                throw new System.Runtime.InteropServices.COMException(x.Message);
+                throw new System.Runtime.InteropServices.COMException(en.Message);
             }
             catch (CommunicationException)
             {
@@ -96,9 +96,9 @@ namespace ProgramGateway
                 // The delta may already have been applied, so it is not sent again.
                 throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
             }
-            catch (Exception b)
+            catch (Exception x)
             {
-                throw new System.Runtime.InteropServices.COMException(b.GetType().FullName + b.Message);
+                throw new System.Runtime.InteropServices.COMException(x.GetType().FullName + x.Message);
             }
         }
 
