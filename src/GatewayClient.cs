@@ -112,7 +112,7 @@ namespace ProgramGateway
             if (CommandText == null) { CommandText = ""; }
             if (Params is System.DBNull) { Params = ""; }
             object[] ArrParams;
-            if (Params is object[] && !(Params is System.DBNull))
+            if (Params is object[])
             {
                 ArrParams = (object[])Params;
             }
