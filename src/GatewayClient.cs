@@ -464,8 +464,7 @@ namespace ProgramGateway
             try
             {
                 object[] aux = (object[])pDataIN;
-                int result = com.GenerarRMT(aux);
-                return result;
+                return com.GenerarRMT(aux);
             }
             catch (FaultException en)
             {
