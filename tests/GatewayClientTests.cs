@@ -235,6 +235,9 @@ namespace ProgramGateway.Tests
             client.EjecutarSQL(new object[] { "CREATE TABLE lentos (id INTEGER)" }, out salida, out error);
             await WhileTheServerIsBusy(() => client.AS_ApplyUpdates("lentos", Rows("lentos", "<id>1</id>"), -1, out errores, ref owner));
             await WhileTheServerIsBusy(() => client.EjecutarSQL(new object[] { "INSERT INTO lentos VALUES (2)" }, out salida, out error));
+            // The writes whose reply timed out run on the server when the long query ends,
+            // which may be after the client's next call.
+            Thread.Sleep(1000);
             Records("lentos", "", DBNull.Value);
             Assert.Equal(2, filas);
         }
